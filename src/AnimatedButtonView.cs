@@ -1,0 +1,6 @@
+/// <summary>
+/// Вью анимированной кнопки.
+/// </summary>
+public class AnimatedButtonView : AnimatedButtonView<EmptyViewArgs>
+{
+}

@@ -1,0 +1,10 @@
+namespace Core.Configs
+{
+    public class CoreConfigUtil
+    {
+        /// <summary>
+        /// Set by CoreContext before any service is registered.
+        /// </summary>
+        public static CoreConfiguration CoreConfiguration;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Core.Configs
+{
+    [CreateAssetMenu(menuName = "GameConfigurations/InternetCheckConfig", fileName = "InternetCheckConfig")]
+    public class InternetCheckConfig : Config
+    {
+        public string TestUrl = "https://www.google.com";
+        public int TimeoutInSeconds = 5;
+        /// <summary>
+        /// In bytes per second: 25 × 1024 = 25600.
+        /// </summary>
+        public long MinSpeedThreshold = 25600; // 25 KB/s
+    }
+}

@@ -1,0 +1,20 @@
+using Core.LoopSystem;
+using Cysharp.Threading.Tasks;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+namespace Core.Services
+{
+    public class SceneLoadingService : Service, ISceneLoadingService
+    {
+        public async UniTask LoadSceneAsync(string sceneName, bool isUntilContext = true)
+        {
+            await SceneManager.LoadSceneAsync(sceneName);
+            var contexts = Object.FindObjectsByType<ServiceContext>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
+            var need = contexts.FirstOrDefault(x => x.SceneName == sceneName);
+            
+            if (need != null && isUntilContext)
+                await UniTask.WaitUntil(() => need.IsInitialized);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using Core.Utils;
+
+[NodeProcessor(typeof(EndNode))]
+public class EndNodeProcessor : NodeProcessor
+{
+    public EndNodeProcessor(BaseNode node, BaseNodeGraph graph) : base(node, graph) {}
+
+    /// <summary>
+    /// Does not call the next node, so the recursive chain ends here.
+    /// </summary>
+    public override Cysharp.Threading.Tasks.UniTask Enter(INodeDataContext context)
+    {
+        CustomDebug.Log($"Graph finished at EndNode ({BaseNode.Id}).");
+        return Cysharp.Threading.Tasks.UniTask.CompletedTask;
+    }
+
+    /// <summary>
+    /// Can run twice, once from Execute and once from Stop.
+    /// </summary>
+    public override void Exit(INodeDataContext context)
+    {
+        CustomDebug.Log($"Exiting EndNode ({BaseNode.Id}).");
+    }
+}
