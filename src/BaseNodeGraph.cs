@@ -2,6 +2,8 @@ using LanguageCode = Core.Services.LanguageCode;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Core.Services;
+using Core.Services.Nodes;
 using Core.Utils;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

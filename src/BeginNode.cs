@@ -4,7 +4,7 @@ using XNode;
 [Node.CreateNodeMenu(NodeCreationPath + nameof(BeginNode))]
 public class BeginNode : BaseNode
 {
-    [SerializeField]
+    [SerializeField, Output]
     private EmptyPort _exit;
 
     /// <summary>

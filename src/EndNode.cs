@@ -4,7 +4,7 @@ using XNode;
 [Node.CreateNodeMenu(NodeCreationPath + nameof(EndNode))]
 public class EndNode : BaseNode
 {
-    [SerializeField]
+    [SerializeField, Input]
     private EmptyPort _entry;
 
     /// <summary>

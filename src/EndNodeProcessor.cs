@@ -1,3 +1,4 @@
+using Core.Services.Nodes;
 using Core.Utils;
 
 [NodeProcessor(typeof(EndNode))]

@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using Game.Services;
 using TMPro;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Core.LoopSystem;

@@ -1,3 +1,5 @@
+using Core.Services;
+using Core.Services.Nodes;
 using Cysharp.Threading.Tasks;
 
 /// <summary>

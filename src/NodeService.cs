@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Core.Configs;
 using Core.LoopSystem;
+using Core.Services;
+using Core.Services.Nodes;
 using Core.Utils;
 using Cysharp.Threading.Tasks;
 using UnityEngine;

@@ -11,5 +11,6 @@ namespace Game.Configs
     public class GameConfiguration : Config
     {
         public List<Color> Colors = new List<Color>();
+        public string RoomHubUrl = "https://rooms.example/RoomHub";
     }
 }

@@ -7,10 +7,7 @@ using Game.Services;
 using GameCore.Configs;
 using GameCore.LoopSystem;
 using GameCore.Services;
-using GameCore.UI.ClassicMouse;
-using GameCore.Utils;
 using UnityEngine;
-using UnityEngine.Device;
 
 namespace Game.LoopSystem
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
+using Game.Configs;
 using Microsoft.AspNetCore.SignalR.Client;
 using UnityEngine;
 
@@ -44,7 +45,7 @@ namespace Game.Services
             }
 
             _connection = new HubConnectionBuilder()
-                .WithUrl("https://rooms.example/RoomHub")
+                .WithUrl(GameConfigUtil.GameConfiguration.RoomHubUrl)
                 .Build();
 
             // Handlers must be registered before StartAsync, or messages sent right after

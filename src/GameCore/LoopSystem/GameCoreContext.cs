@@ -14,6 +14,7 @@ namespace GameCore.LoopSystem
         [SerializeField] private GameCoreConfiguration _gameCoreConfiguration;
         [SerializeField] private Camera _mainCamera;
         [SerializeField] private AudioMixer _audioMixer;
+        [SerializeField] private InputActionAsset _inputActionAsset;
         [SerializeField] private GameObject _audioListener;
 
         /// <summary>
@@ -29,6 +30,7 @@ namespace GameCore.LoopSystem
             RegisterCustomDependency(_gameCoreConfiguration);
             RegisterCustomDependency(_mainCamera);
             RegisterCustomDependency(_audioMixer);
+            RegisterCustomDependency(_inputActionAsset);
             RegisterCustomDependency(_audioListener);
             // Serializer and storage are registered under their interface types, so consumers
             // resolve them as ISerializer and ISaveDataStorage rather than the concrete classes.

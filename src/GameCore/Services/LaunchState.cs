@@ -1,6 +1,5 @@
 using Core.LoopSystem;
 using Core.Services;
-using GameCore.Utils;
 using Cysharp.Threading.Tasks;
 using UniRx;
 using UnityEngine;

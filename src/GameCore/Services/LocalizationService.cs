@@ -4,7 +4,6 @@ using Core.LoopSystem;
 using Core.Services;
 using Core.Utils;
 using Cysharp.Threading.Tasks;
-using GameCore.Components.Localizations;
 using GameCore.Configs;
 using TMPro;
 using UniRx;

@@ -1,0 +1,6 @@
+namespace Core.LoopSystem
+{
+    public interface IUpdatable
+    {
+    }
+}

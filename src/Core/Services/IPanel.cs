@@ -1,0 +1,6 @@
+namespace Core.Services
+{
+    public interface IPanel
+    {
+    }
+}

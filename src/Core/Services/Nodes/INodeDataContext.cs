@@ -1,0 +1,6 @@
+namespace Core.Services.Nodes
+{
+    public interface INodeDataContext
+    {
+    }
+}
