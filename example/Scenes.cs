@@ -18,7 +18,7 @@ using UnityEngine.U2D;
 
 namespace Example
 {
-    internal static class Scenes
+    public static class Scenes
     {
         public const string Boot = "Boot";
         public const string Game = "Game";
@@ -122,6 +122,7 @@ namespace Example
             var game = Asset<GameConfiguration>("RoomHubUrl", server + "/RoomHub",
                 "Colors", new List<Color> { Color.white, Color.red, Color.green, Color.blue, Color.yellow, Color.gray });
 
+            FrameworkAssets.Build(core, root, atlas);
             With(root.AddComponent<Bootstrap>(), "SceneName", Boot, "_gameConfiguration", game, "_uiMainCanvas", Canvas,
                 "_rootTransform", Child(root, "Root").transform, "_coreConfiguration", core, "_gameCoreConfiguration", gameCore,
                 "_mainCamera", Child(root, "Main Camera").AddComponent<Camera>(), "_audioMixer", mixer, "_inputActionAsset", input,

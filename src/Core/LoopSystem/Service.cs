@@ -5,7 +5,7 @@ namespace Core.LoopSystem
 {
     public abstract class Service
     {
-        protected CompositeDisposable DisposableOnDeinitialize = new CompositeDisposable();
+        protected CompositeDisposable DisposableOnDeinitialize => _disposableOnDeinitialize ??= new CompositeDisposable();
 
         private CompositeDisposable _disposableOnDeinitialize;
 

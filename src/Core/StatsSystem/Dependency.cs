@@ -25,6 +25,7 @@ namespace Core.StatsSystem
         private void OnStatChanged(IStat<T> stat)
         {
             _dependencyFunction.Invoke(stat.CurrentValue);
+            OnChanged(this);
         }
     }
 }

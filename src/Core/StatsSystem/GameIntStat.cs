@@ -56,7 +56,6 @@ namespace Core.StatsSystem
                 {
                     int clampedValue = Math.Clamp(value, MinValue, MaxValue);
                     SetCurrentValue(clampedValue);
-                    NotifyChangedValue();
                 }
             }
         }

@@ -104,8 +104,6 @@ namespace GameCore.Services
                     audioSource.volume = volume * GetSfxVolume();
                     audioSource.loop = loop;
                     audioSource.Play();
-                    // Finished one-shots are despawned but not removed from this list;
-                    // StopAllOfType and StopLast clear their entries.
                     _currentlyPlayingSounds.Add((type, audioSource));
 
                     if (!loop)
@@ -259,6 +257,7 @@ namespace GameCore.Services
             if (audioSource != null && audioSource.gameObject.activeInHierarchy)
             {
                 LeanPool.Despawn(audioSource);
+                _currentlyPlayingSounds.RemoveAll(sound => sound.Source == audioSource);
             }
         }
     }
