@@ -147,14 +147,20 @@ namespace RoomServer
 
         private async Task Enter(Room room, string reply)
         {
-            int count;
+            int count, passes;
+            double elapsed;
             lock (_rooms.Gate)
             {
                 room.Members.Add(Context.ConnectionId);
                 count = room.Members.Count;
+                passes = room.Passes;
+                elapsed = room.Elapsed;
             }
             await Groups.AddToGroupAsync(Context.ConnectionId, Group(room.Id));
             await Clients.Caller.SendAsync(reply, room.State());
+            // The state carries no counters, so the caller is told the room's own passes and time.
+            await Clients.Caller.SendAsync("OnPassesCountChanged", passes);
+            await Clients.Caller.SendAsync("OnTimerChanged", elapsed);
             await Clients.Group(Group(room.Id)).SendAsync("OnUserCountChanged", count);
         }
 

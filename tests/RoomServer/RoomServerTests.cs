@@ -79,9 +79,12 @@ namespace Tests.RoomServer
             Assert.Contains("101", client.Error.Value);
             Assert.Contains(101, await Bounded(client.GetAvailableRoomsAsync()));
 
+            // Counters left on screen from an earlier room give way to this room's own.
+            client.PassesCount.Value = 6;
+            client.ElapsedTime.Value = 3;
             Assert.True(await Bounded(client.TryJoinRoom(101)));
             Assert.Equal(101, client.RoomId);
-            await Until(() => therapist.UserCount.Value == 2 && client.UserCount.Value == 2);
+            await Until(() => therapist.UserCount.Value == 2 && client.UserCount.Value == 2 && client.PassesCount.Value == 0 && client.ElapsedTime.Value == 0);
 
             await Bounded(therapist.UpdateColor(3));
             await Bounded(therapist.UpdateVolume(0.25f));
