@@ -161,7 +161,8 @@ public class AnimatedButtonView<T> : ViewWithArgs<T>,
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        // No disabled check here, so the click callback runs whatever Disabled holds.
+        if (_disabled) return;
+        
         _onClick?.Invoke();
     }
     

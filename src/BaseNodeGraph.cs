@@ -68,9 +68,8 @@ public class BaseNodeGraph : NodeGraph
         }
 
         _currentProcessor?.Exit(_nodeDataContext);
+        _currentProcessor = null;
 
-        // If no processor is registered for the node, the previous one stays recorded as current
-        // although it has already exited.
         INodeProcessor processor = _nodeProcessorFactory.CreateProcessor(node);
         if (processor != null)
         {
@@ -80,10 +79,11 @@ public class BaseNodeGraph : NodeGraph
             await processor.Enter(_nodeDataContext);
         }
 
-        // The EndNode's processor is exited here; a later Stop exits it a second time.
+        // The EndNode's processor is exited here and cleared, so a later Stop does not exit it again.
         if (node is EndNode)
         {
             _currentProcessor?.Exit(_nodeDataContext);
+            _currentProcessor = null;
         }
     }
 

@@ -16,7 +16,7 @@ public class EndNodeProcessor : NodeProcessor
     }
 
     /// <summary>
-    /// Can run twice, once from Execute and once from Stop.
+    /// Runs once: from Execute when the chain ends here, or from Stop if the graph is stopped first.
     /// </summary>
     public override void Exit(INodeDataContext context)
     {

@@ -28,9 +28,15 @@ public class NodeService : Service, INodeService
             {
                 nodeGraph.Init(new NodeProcessorFactory(nodeGraph), nodeDataContext);
                 // Start completes only when the whole chain has finished, after which the graph is
-                // stopped and released.
-                await nodeGraph.Start();
-                ForceStopNodeGraph(nodeGraphId);
+                // stopped and released, also when a processor throws.
+                try
+                {
+                    await nodeGraph.Start();
+                }
+                finally
+                {
+                    ForceStopNodeGraph(nodeGraphId);
+                }
             }
         }
         else

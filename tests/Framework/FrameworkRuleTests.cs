@@ -137,6 +137,10 @@ namespace Tests.Framework
         {
             var nodes = CoreServiceContainer.NodeService;
             var lone = ScriptableObject.CreateInstance<BaseNodeGraph>().AddNode<BeginNode>();
+            var config = CoreConfigUtil.CoreConfiguration.NodeConfig;
+            config.TryGetNodeGraph(FrameworkAssets.GraphId, out var intro);
+            Scenes.With(config, "_nodeGraphPairings", new[] { new NodeGraphPairing { NodeGraph = intro, NodeGraphId = FrameworkAssets.GraphId },
+                new NodeGraphPairing { NodeGraph = (BaseNodeGraph)lone.graph, NodeGraphId = "lone" } });
 
             var log = Logged(() =>
             {
@@ -144,6 +148,9 @@ namespace Tests.Framework
                 Frames.Run(() => nodes.StartNodeGraph(FrameworkAssets.GraphId));
                 Frames.Run(() => nodes.StartNodeGraph("missing"));
                 nodes.ForceStopNodeGraph(FrameworkAssets.GraphId);
+                // A run that throws is still stopped, so the graph can be started again.
+                Assert.ThrowsAny<NullReferenceException>(() => Frames.Run(() => nodes.StartNodeGraph("lone")));
+                Assert.ThrowsAny<NullReferenceException>(() => Frames.Run(() => nodes.StartNodeGraph("lone")));
             });
 
             Assert.Equal(2, log.Split("Graph finished at EndNode").Length - 1);
@@ -242,7 +249,7 @@ namespace Tests.Framework
             button.Disabled = true;
             button.OnPointerDown(null);
             button.OnPointerClick(null);
-            Assert.Equal(new[] { "down", "up", "click2", "click2" }, calls);
+            Assert.Equal(new[] { "down", "up", "click2" }, calls);
         }
 
         [Fact]
