@@ -53,13 +53,14 @@ namespace Tests.Core
         }
 
         [Fact]
-        public void RemovedStateExitsBeforeDispose()
+        public void RemovedStateExitsBeforeDisposeAndIsNotDisposedWhenEnteredAgain()
         {
             var machine = new GameStateMachine();
             machine.SwitchState<A>(true);
+            machine.SwitchState<A>(true);
             machine.SwitchState<B>(false);
 
-            Assert.Equal(new[] { "enter A", "exit A", "dispose A" }, Log);
+            Assert.Equal(new[] { "enter A", "exit A", "enter A", "exit A", "dispose A" }, Log);
         }
 
         [Fact]

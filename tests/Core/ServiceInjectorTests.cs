@@ -48,6 +48,13 @@ namespace Tests.Core
             public NeedsUri(Uri uri) { }
         }
 
+        public class Slow : Service
+        {
+            public static UniTaskCompletionSource Gate;
+
+            protected override UniTask OnInitializeAsync() => Gate.Task;
+        }
+
         [Fact]
         public async Task RegistrationOrderIsInitializationOrderAndInterfacesGoToFirstImplementer()
         {
@@ -65,6 +72,22 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AnotherContextMayRegisterWhileAnInitializationAwaits()
+        {
+            var injector = new ServiceInjector();
+            Slow.Gate = new UniTaskCompletionSource();
+            injector.Register<Slow>(new object());
+            var initializing = injector.InitializeServices();
+
+            injector.Register<Third>(new object());
+            Slow.Gate.TrySetResult();
+            await initializing;
+            await injector.InitializeServices();
+
+            Assert.Equal(new[] { "init Third" }, Log);
+        }
+
+        [Fact]
         public void ConstructorNeedsRegisteredParameterTypes()
         {
             var injector = new ServiceInjector();
@@ -78,17 +101,36 @@ namespace Tests.Core
         }
 
         [Fact]
-        public async Task DeinitializeServicesTouchesOnlyThatContext()
+        public async Task DeinitializeServicesTouchesOnlyThatContextAndForgetsItsServices()
         {
             var injector = new ServiceInjector();
             var kept = new object();
             var dropped = new object();
             injector.Register<Third>(kept);
             injector.Register<First>(dropped);
+            await injector.InitializeServices();
+            Log.Clear();
 
             await injector.DeinitializeServices(dropped);
+            injector.OnUpdate();
+            var again = injector.Register<First>(kept);
+            await injector.InitializeServices();
 
-            Assert.Equal(new[] { "deinit First", "dispose First" }, Log);
+            Assert.Equal(new[] { "deinit First", "dispose First", "init First" }, Log);
+            Assert.Same(again, injector.Get<IGreeter>());
+        }
+
+        [Fact]
+        public async Task AnUnregisteredServiceIsNotReleasedAgainWithItsContext()
+        {
+            var injector = new ServiceInjector();
+            var context = new object();
+            injector.Register<First>(context);
+
+            injector.UnRegister<First>();
+            await injector.DeinitializeServices(context);
+
+            Assert.Equal(new[] { "deinit First" }, Log);
         }
 
         [Fact]

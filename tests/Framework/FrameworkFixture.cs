@@ -84,10 +84,12 @@ namespace Tests.Framework
         public static void Do(Action action) => Run(async () => action());
 
         // English as the device language (Application.systemLanguage reads the UI culture); the sheets mark it available.
-        public static void OnEnglishDevice(Action action)
+        public static void OnEnglishDevice(Action action) => OnDevice("en-US", action);
+
+        public static void OnDevice(string language, Action action)
         {
             var culture = CultureInfo.CurrentUICulture;
-            CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+            CultureInfo.CurrentUICulture = new CultureInfo(language);
             try
             {
                 action();

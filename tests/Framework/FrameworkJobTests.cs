@@ -8,6 +8,7 @@ using Core.LoopSystem;
 using Core.Services;
 using Core.StatsSystem;
 using Core.Utils;
+using Cysharp.Threading.Tasks;
 using Example;
 using Game.Services;
 using GameCore.Configs;
@@ -68,6 +69,7 @@ namespace Tests.Framework
             var label = Translated("menu_exit");
             Assert.Equal("Exit", label.text);
             Frames.OnEnglishDevice(() => Assert.Equal("Hello", Translated("hi", local).text));
+            Frames.OnDevice("zh-TW", () => Assert.Equal(LanguageCode.zh, LanguageDeviceProvider.GetLanguage(LanguageCode.ru)));
             try
             {
                 localization.ChangeLanguage("ru");
@@ -165,11 +167,14 @@ namespace Tests.Framework
 
             Assert.True(internet.CacheAvailableValue);
             Assert.True(Frames.Run(internet.IsInternetAvailable));
-            // Two bytes ("ok") over at least one frame: far below the 25 KB/s threshold (0 when it ends within the frame).
+            // Two bytes ("ok") in real time: far below the 25 KB/s threshold.
             Assert.InRange(Frames.Run(internet.CheckInternetSpeed), 0, config.MinSpeedThreshold);
             Assert.False(Frames.Run(internet.IsInternetFastEnough));
             try
             {
+                Time.timeScale = 0f;
+                Assert.True(Frames.Run(internet.CheckInternetSpeed) > 0);
+                Time.timeScale = 1f;
                 config.MinSpeedThreshold = -1;
                 Assert.True(Frames.Run(internet.IsInternetFastEnough));
                 config.TestUrl = url + "missing";
@@ -249,6 +254,18 @@ namespace Tests.Framework
             Assert.Same(extra, ui.CreateView<AnimatedButtonView>());
             ui.DeleteView<AnimatedButtonView>();
             Assert.Null(ui.GetView<AnimatedButtonView>());
+
+            // A hide during a show cancels the show, which is then no longer animating.
+            var slow = new GameObject("Slow").AddComponent<SlowView>();
+            Frames.Do(() => slow.Show().Forget());
+            Frames.Run(slow.Hide);
+            Frames.Until(() => !slow.IsAnimatingShow, 2);
+            Assert.False(slow.gameObject.activeSelf);
+        }
+
+        public class SlowView : View
+        {
+            protected override UniTask AnimateShow() => UniTask.Delay(5000);
         }
 
         [Fact]

@@ -169,6 +169,10 @@ namespace Tests.Framework
             Assert.Equal((100, 30), (health.CurrentValue, shortfall));
             health.Take(500);
             Assert.True(health.IsMinValue);
+            Assert.True(health.TryAddReturnRemainder(60, out var room));
+            Assert.Equal((60, 40), (health.CurrentValue, room));
+            Assert.False(health.TryAddReturnRemainder(50, out _));
+            Assert.Equal(60, health.CurrentValue);
 
             var speed = new GameFloatStat("speed", 1f, 0.5f, 2f);
             speed.Add(5f);
@@ -272,6 +276,50 @@ namespace Tests.Framework
             var start2 = Time.time;
             Frames.Run(missing.PlayShowAnimation);
             Assert.True(Time.time - start2 < 0.25f);
+
+            // Deactivated while playing: the awaited animation ends at once.
+            foreach (var play in new Func<UniTask>[] { clips.PlayShowAnimation, states.PlayShowAnimation, scene.PlayShowAnimation })
+            {
+                try
+                {
+                    Frames.Run(async () =>
+                    {
+                        var playing = play();
+                        await UniTask.Yield();
+                        animation.gameObject.SetActive(false);
+                        await playing;
+                    });
+                }
+                finally
+                {
+                    animation.gameObject.SetActive(true);
+                }
+            }
+        }
+
+        public class Ticks : IServiceUpdatable
+        {
+            public int Count;
+
+            public void Update() => Count++;
+        }
+
+        [Fact]
+        public void UpdatablesAreTickedOnceAFrameWhateverTheNumberOfContexts()
+        {
+            var ticks = new Ticks();
+            var owner = new object();
+            Assert.Equal(2, UnityEngine.Object.FindObjectsByType<ServiceContext>(FindObjectsInactive.Exclude, FindObjectsSortMode.None).Length);
+            ServiceContext.ServiceInjector.RegisterCustomDependency(ticks, owner);
+            try
+            {
+                Player.Step();
+                Assert.Equal(1, ticks.Count);
+            }
+            finally
+            {
+                ServiceContext.ServiceInjector.UnRegisterCustomDependency(ticks, owner);
+            }
         }
     }
 }

@@ -16,6 +16,11 @@ namespace Core.LoopSystem
         /// Shared by every context. Only InitServiceInjector replaces it.
         /// </summary>
         public static ServiceInjector ServiceInjector;
+
+        /// <summary>
+        /// The context that made the shared injector; only it forwards the update callbacks.
+        /// </summary>
+        private static ServiceContext _injectorOwner;
         
         protected abstract void OnRegisterContext();
         
@@ -24,7 +29,11 @@ namespace Core.LoopSystem
         
         public bool IsInitialized { get; protected set; }
 
-        protected void InitServiceInjector() => ServiceInjector = new ServiceInjector();
+        protected void InitServiceInjector()
+        {
+            ServiceInjector = new ServiceInjector();
+            _injectorOwner = this;
+        }
         
         protected T Register<T>() 
             where T : class
@@ -45,11 +54,14 @@ namespace Core.LoopSystem
         private void OnDestroy() => DisposeContext().Forget();
         /// <summary>
         /// Runs even before initialization finishes, so updatables get callbacks as soon as they
-        /// are registered.
+        /// are registered. With several contexts loaded, only the injector's owner forwards, so
+        /// each updatable is called once a frame.
         /// </summary>
-        private void Update() => ServiceInjector.OnUpdate();
-        private void LateUpdate() => ServiceInjector.OnLateUpdate();
-        private void FixedUpdate() => ServiceInjector.OnFixedUpdate();
+        private void Update() => UpdatedInjector?.OnUpdate();
+        private void LateUpdate() => UpdatedInjector?.OnLateUpdate();
+        private void FixedUpdate() => UpdatedInjector?.OnFixedUpdate();
+
+        private ServiceInjector UpdatedInjector => _injectorOwner == this ? ServiceInjector : null;
 
         private async UniTask RegisterContext()
         {

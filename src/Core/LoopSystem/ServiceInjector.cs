@@ -119,6 +119,12 @@ namespace Core.LoopSystem
             
             _dependencies.Remove(type);
             _initializedServices.Remove(type);
+
+            // The context no longer owns it, so destroying the context does not release it again.
+            foreach (var services in _contextServices.Values)
+            {
+                services.Remove(instance);
+            }
             
             foreach (var iface in type.GetInterfaces())
             {
@@ -219,11 +225,12 @@ namespace Core.LoopSystem
         
         public async UniTask InitializeServices()
         {
-            // Awaits one service at a time, in dictionary enumeration order. An instance stored
+            // Awaits one service at a time, in dictionary enumeration order, over a snapshot, so
+            // another context may register while an initialization awaits. An instance stored
             // under several interface keys initializes once because completion is tracked by
             // runtime type. An exception stops the loop, and the remaining services stay
             // uninitialized.
-            foreach (var service in _dependencies.Values)
+            foreach (var service in _dependencies.Values.ToList())
             {
                 Type serviceType = service.GetType();
 
@@ -243,7 +250,8 @@ namespace Core.LoopSystem
             if (_contextServices.TryGetValue(context, out var services))
             {
                 // Iterates a snapshot because the awaits inside can let other code change the
-                // list. Each Service is deinitialized before it is disposed.
+                // list. Each Service is deinitialized before it is disposed, then forgotten, so a
+                // later context that registers the same type gets a new instance.
                 foreach (var service in services.ToList())
                 {
                     if (service is Service initializableService)
@@ -255,6 +263,8 @@ namespace Core.LoopSystem
                     {
                         disposable.Dispose();
                     }
+
+                    ForgetService(service);
                 }
                 
                 services.Clear();
@@ -328,6 +338,31 @@ namespace Core.LoopSystem
             return constructor.Invoke(args);
         }
         
+        private void ForgetService(object service)
+        {
+            foreach (var key in _dependencies.Where(pair => pair.Value == service).Select(pair => pair.Key).ToList())
+            {
+                _dependencies.Remove(key);
+            }
+
+            _initializedServices.Remove(service.GetType());
+
+            if (service is IServiceUpdatable updatable)
+            {
+                _updatables.Remove(updatable);
+            }
+
+            if (service is IServiceLateUpdatable lateUpdatable)
+            {
+                _lateUpdatables.Remove(lateUpdatable);
+            }
+
+            if (service is IServiceFixedUpdatable fixedUpdatable)
+            {
+                _fixedUpdatables.Remove(fixedUpdatable);
+            }
+        }
+
         private void CacheServiceForUpdates(object service)
         {
             if (service is IServiceUpdatable updatable)

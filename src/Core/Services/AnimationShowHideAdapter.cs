@@ -82,6 +82,8 @@ namespace Core.Services
             {
                 if (_animation == null || !_animation.gameObject.activeInHierarchy)
                 {
+                    // One last call lets the callback complete the awaited source.
+                    onUpdate?.Invoke();
                     break;
                 }
                 

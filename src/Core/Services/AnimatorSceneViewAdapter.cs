@@ -42,6 +42,9 @@ namespace Core.Services
         {
             while (true)
             {
+                if (_animator == null || !_animator.gameObject.activeInHierarchy)
+                    break;
+
                 var stateInfo = _animator.GetCurrentAnimatorStateInfo(0);
                 
                 if (stateInfo.IsName(animationName) && stateInfo.normalizedTime >= 1.0f)

@@ -69,6 +69,8 @@ namespace Core.Services
             {
                 if (_animator == null || !_animator.gameObject.activeInHierarchy)
                 {
+                    // One last call lets the callback complete the awaited source.
+                    onUpdate?.Invoke();
                     break;
                 }
                     

@@ -42,6 +42,7 @@ namespace Core.Services
             catch (System.Exception ex)
             {
                 CustomDebug.Error($"[FileSaveDataStorage]: Failed to save data to ({fileName}): {ex.Message}");
+                throw;
             }
         }
 

@@ -47,10 +47,10 @@ namespace Core.Services
                 // Exit always runs before any disposal, so a state sees Exit then Dispose, never
                 // the reverse.
                 var currentStateType = _currentState.GetType();
-                // Only evicts when the cached entry is this exact instance and it asked to be
-                // removed; otherwise the state stays cached and is not disposed.
+                // Only evicts when the cached entry is this exact instance, it asked to be removed
+                // and it is not entered again; otherwise the state stays cached and is not disposed.
                 if (_stateCache.TryGetValue(currentStateType, out var currentState) && 
-                    currentState == _currentState && currentState.ShouldRemoveFromCache)
+                    currentState == _currentState && currentState.ShouldRemoveFromCache && currentState != gameState)
                 {
                     _stateCache.Remove(currentStateType);
                     _currentState.Dispose();

@@ -15,7 +15,7 @@ namespace Core.Services
         private readonly InternetCheckConfig _internetCheckConfig;
         /// <summary>
         /// Holds the result of the most recent availability check; it stays false until a check
-        /// finishes and is not updated when the check throws.
+        /// finishes and turns false when the check throws.
         /// </summary>
         public bool CacheAvailableValue { get; private set; }
 
@@ -43,6 +43,7 @@ namespace Core.Services
             catch (Exception e)
             {
                 CustomDebug.Error("Internet check failed: " + e.Message);
+                CacheAvailableValue = false;
                 return false;
             }
             return false;
@@ -57,11 +58,11 @@ namespace Core.Services
                     await UniTask.SwitchToMainThread();
                     using var request = UnityWebRequest.Get(_internetCheckConfig.TestUrl);
                     request.timeout = _internetCheckConfig.TimeoutInSeconds;
-                    // Time.time is frame based, so a request finishing within the same frame gives
-                    // zero duration and a speed of 0.
-                    float startTime = Time.time;
+                    // Real time, so a request finishing within one frame or during a pause is still
+                    // measured.
+                    float startTime = Time.realtimeSinceStartup;
                     await request.SendWebRequest().ToUniTask();
-                    float endTime = Time.time;
+                    float endTime = Time.realtimeSinceStartup;
 
                     if (request.result != UnityWebRequest.Result.Success)
                     {

@@ -50,5 +50,6 @@ namespace Core.Services
 		be, // belarus
 		kk, // kazakhstan
 		uz, // uzbekistan
+		fo, // faroe
     }
 }

@@ -62,6 +62,8 @@ namespace Core.Services
                 case SystemLanguage.Arabic:
                     return LanguageCode.ar;
                 case SystemLanguage.Chinese:
+                case SystemLanguage.ChineseSimplified:
+                case SystemLanguage.ChineseTraditional:
                     return LanguageCode.zh;
                 case SystemLanguage.Italian:
                     return LanguageCode.it;
@@ -86,7 +88,7 @@ namespace Core.Services
                 case SystemLanguage.Dutch:
                     return LanguageCode.nl;
                 case SystemLanguage.Faroese:
-                    return LanguageCode.fa;
+                    return LanguageCode.fo;
                 case SystemLanguage.Finnish:
                     return LanguageCode.fi;
                 case SystemLanguage.Greek:

@@ -7,7 +7,7 @@ namespace Core.Services
 {
     public class ResourceService : LoopSystem.Service, IResourceService
     {
-        private readonly Dictionary<string, object> _loadedAssets = new();
+        private readonly Dictionary<string, AsyncOperationHandle> _loadedAssets = new();
 
         private string GenerateKey<T>() where T : Object => typeof(T).FullName;
 
@@ -16,6 +16,11 @@ namespace Core.Services
             string key = GenerateKey<T>();
             AsyncOperationHandle<T> handle = Addressables.LoadAssetAsync<T>(key);
             await handle.Task;
+            // A handle still held for the key is released, so each load is released once.
+            if (_loadedAssets.TryGetValue(key, out var loadedHandle))
+            {
+                Addressables.Release(loadedHandle);
+            }
             _loadedAssets[key] = handle;
             return handle.Result;
         }

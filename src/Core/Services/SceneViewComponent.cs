@@ -38,8 +38,14 @@ namespace Core.Services
             _currentShowCancellationTokenSource = new CancellationTokenSource();
 
             IsAnimatingShow = true;
-            await AnimateShow().AttachExternalCancellation(_currentShowCancellationTokenSource.Token);
-            IsAnimatingShow = false;
+            try
+            {
+                await AnimateShow().AttachExternalCancellation(_currentShowCancellationTokenSource.Token);
+            }
+            finally
+            {
+                IsAnimatingShow = false;
+            }
         }
         
         public virtual async UniTask Hide()
@@ -47,8 +53,14 @@ namespace Core.Services
             _currentShowCancellationTokenSource?.Cancel();
             _currentHideCancellationTokenSource = new CancellationTokenSource();
             IsAnimatingHide = true;
-            await AnimateHide().AttachExternalCancellation(_currentHideCancellationTokenSource.Token);
-            IsAnimatingHide = false;
+            try
+            {
+                await AnimateHide().AttachExternalCancellation(_currentHideCancellationTokenSource.Token);
+            }
+            finally
+            {
+                IsAnimatingHide = false;
+            }
 
             gameObject.SetActive(false);
         }

@@ -92,7 +92,7 @@ namespace Core.StatsSystem
         {
             remainder = MaxValue - (CurrentValue + value);
 
-            if (remainder > 0)
+            if (remainder < 0)
             {
                 return false;
             }

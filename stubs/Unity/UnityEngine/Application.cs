@@ -20,13 +20,13 @@ namespace UnityEngine
         Afrikaans, Arabic, Belarusian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
         French, German, Greek, Hebrew, Hindi, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian,
         Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish,
-        Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
+        Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown, ChineseSimplified, ChineseTraditional
     }
 
     public static class Application
     {
         private const string Languages =
-            "af Afrikaans ar Arabic be Belarusian ca Catalan zh Chinese cs Czech da Danish nl Dutch en English et Estonian "
+            "af Afrikaans ar Arabic be Belarusian ca Catalan zh ChineseSimplified cs Czech da Danish nl Dutch en English et Estonian "
             + "fo Faroese fi Finnish fr French de German el Greek he Hebrew hi Hindi hu Hungarian is Icelandic id Indonesian "
             + "it Italian ja Japanese ko Korean lv Latvian lt Lithuanian nb Norwegian nn Norwegian no Norwegian pl Polish "
             + "pt Portuguese ro Romanian ru Russian sr SerboCroatian hr SerboCroatian bs SerboCroatian sk Slovak "
@@ -58,6 +58,12 @@ namespace UnityEngine
             {
                 var words = Languages.Split(' ');
                 var code = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+                // Chinese is reported by its script, as the players on phones do.
+                if (code == "zh" && CultureInfo.CurrentUICulture.Name is var name
+                    && (name.Contains("Hant") || name.EndsWith("TW") || name.EndsWith("HK") || name.EndsWith("MO")))
+                {
+                    return SystemLanguage.ChineseTraditional;
+                }
                 for (var i = 0; i < words.Length; i += 2)
                 {
                     if (words[i] == code)

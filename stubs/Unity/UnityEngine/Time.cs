@@ -1,8 +1,13 @@
-// Stand-in for UnityEngine.Time (Unity engine): frame time advanced by the Player's frames.
+// Stand-in for UnityEngine.Time (Unity engine): frame time advanced by the Player's frames, and real time.
+using System.Diagnostics;
+
 namespace UnityEngine
 {
     public static class Time
     {
+        private static readonly Stopwatch RealTime = Stopwatch.StartNew();
+
+        public static float realtimeSinceStartup => (float)RealTime.Elapsed.TotalSeconds;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }

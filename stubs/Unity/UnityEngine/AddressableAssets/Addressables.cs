@@ -38,6 +38,10 @@ namespace UnityEngine.AddressableAssets
         public static void Release(object handleOrAsset)
         {
         }
+
+        public static void Release(AsyncOperationHandle handle)
+        {
+        }
     }
 }
 
@@ -61,5 +65,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public Task<TObject> Task { get; }
         public TObject Result => Task.Result;
         public AsyncOperationStatus Status { get; }
+
+        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle) => default;
+    }
+
+    // The untyped handle a typed one converts to.
+    public readonly struct AsyncOperationHandle
+    {
     }
 }
