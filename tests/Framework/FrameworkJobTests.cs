@@ -70,10 +70,12 @@ namespace Tests.Framework
             Assert.Equal("Exit", label.text);
             Frames.OnEnglishDevice(() => Assert.Equal("Hello", Translated("hi", local).text));
             Frames.OnDevice("zh-TW", () => Assert.Equal(LanguageCode.zh, LanguageDeviceProvider.GetLanguage(LanguageCode.ru)));
+            var font = ScriptableObject.CreateInstance<TMP_FontAsset>();
             try
             {
-                localization.ChangeLanguage("ru");
+                localization.ChangeLanguage(new Language { LanguageCode = LanguageCode.ru, FontAsset = font });
                 Assert.Equal("Выход", label.text);
+                Assert.Same(font, label.font);
                 Assert.Equal("Назад", localization.Translate("back"));
             }
             finally
@@ -97,6 +99,15 @@ namespace Tests.Framework
             Assert.True(saves.HasSaves());
             Assert.Equal(2, saves.GetLastSaveSlot());
             Frames.Run(() => saves.LoadGame(2));
+
+            // A failed write is reported, and the next save goes through.
+            var blocked = Directory.CreateDirectory(Path.Combine(folder, "program_save_3.json"));
+            saves.ChangeCurrentCacheSlot(3);
+            Assert.Throws<UnauthorizedAccessException>(() => Frames.Run(saves.SaveGame));
+            blocked.Delete();
+            Frames.Run(saves.SaveGame);
+            Assert.True(File.Exists(blocked.FullName));
+            Frames.Run(() => saves.DeleteSave(3));
 
             Frames.Run(() => saves.DeleteSave(2));
             Assert.Empty(Directory.GetFiles(folder));
@@ -122,7 +133,11 @@ namespace Tests.Framework
 
                 audio.SetMusicVolume(1f);
                 audio.SetPlaylist(new[] { Clip.Tick, Clip.Car });
-                Frames.Do(audio.StartPlaylist);
+                Frames.Do(() =>
+                {
+                    audio.StartPlaylist();
+                    audio.StartPlaylist();
+                });
                 Assert.Single(Playing("tick"));
                 Frames.Until(() => Playing("car").Count == 1);
                 audio.StopPlaylist();

@@ -54,6 +54,9 @@ namespace Tests.Framework
             Assert.Equal("Привет, Ann!", localization.Translate("greet", LocalizationTable.Main, "Ann"));
             Assert.Equal("Привет, {0}!", localization.Translate("greet"));
             Assert.Equal("[nothing]", localization.Translate("nothing", LocalizationTable.Main, "Ann"));
+            var unloaded = new LocalizationService(GameCoreConfigUtil.GameCoreConfiguration, new RemoteConfigurationService(CoreConfigUtil.CoreConfiguration));
+            Frames.Run(unloaded.InitializeAsync);
+            Assert.Equal("[menu_exit]", unloaded.Translate("menu_exit"));
             localization.TranslateByKey("cotton", heard.Add, disposables);
             localization.ChangeLanguage("xx");
             localization.ChangeLanguage(new Language { LanguageCode = LanguageCode.en });
@@ -112,6 +115,15 @@ namespace Tests.Framework
             Assert.Equal((true, false), (first.isPlaying, last.gameObject.activeSelf));
             audio.StopAllOfType(Clip.Kiss);
             Assert.False(first.isPlaying || first.gameObject.activeSelf);
+
+            // A one-shot stopped early: its source, reused for another sound, keeps playing when the first one's time is up.
+            Frames.Do(() => audio.Play(Clip.Tick));
+            var early = Playing("tick").Single();
+            audio.StopLast(Clip.Tick);
+            Frames.For(0.2);
+            Frames.Do(() => audio.Play(Clip.Car));
+            Frames.For(0.17);
+            Assert.Same(early, Playing("car").SingleOrDefault());
         }
 
         [Fact]

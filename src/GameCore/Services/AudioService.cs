@@ -22,12 +22,18 @@ namespace GameCore.Services
         private AudioClip[] _playlist;
         private int _currentTrackIndex;
         private bool _isPlaylistLooping;
+        private bool _isPlaylistRunning;
 
         private const string MusicVolumeParameter = "MusicVolume";
         private const string SfxVolumeParameter = "SfxVolume";
 
         private readonly Dictionary<Clip, AudioClip> _audioClips = new Dictionary<Clip, AudioClip>();
         private readonly List<(Clip Type, AudioSource Source)> _currentlyPlayingSounds = new List<(Clip, AudioSource)>();
+        /// <summary>
+        /// Counts the sounds each pooled source has been spawned for, so a delayed despawn can tell
+        /// whether its source was reused since.
+        /// </summary>
+        private readonly Dictionary<AudioSource, int> _playsBySource = new Dictionary<AudioSource, int>();
 
         public AudioService(AudioMixer mixer, GameObject audioListener, GameCoreConfiguration gameConfigurationService)
         {
@@ -67,7 +73,12 @@ namespace GameCore.Services
             // The loop runs until StopPlaylist clears the flag; the current track still plays to
             // its end.
             _isPlaylistLooping = true;
-            PlayNextTrack().Forget();
+            // A loop still running, also one stopped and waiting for its track to end, carries on
+            // instead of a second one starting beside it.
+            if (!_isPlaylistRunning)
+            {
+                PlayNextTrack().Forget();
+            }
         }
 
         public void StopPlaylist()
@@ -98,6 +109,7 @@ namespace GameCore.Services
                 if (prefab != null)
                 {
                     var audioSource = LeanPool.Spawn(prefab, _audioListener.transform.position, Quaternion.identity, _audioListener.transform);
+                    _playsBySource[audioSource] = _playsBySource.GetValueOrDefault(audioSource) + 1;
                     audioSource.clip = audioClip;
                     // Effect volume is scaled by the Sfx mixer level turned back into linear form,
                     // e.g. -6 dB gives about 0.5.
@@ -184,6 +196,7 @@ namespace GameCore.Services
 
         private async UniTaskVoid PlayNextTrack()
         {
+            _isPlaylistRunning = true;
             while (_isPlaylistLooping)
             {
                 if (_playlist.Length == 0)
@@ -198,6 +211,7 @@ namespace GameCore.Services
                 if (prefab != null)
                 {
                     var audioSource = LeanPool.Spawn(prefab, _audioListener.transform.position, Quaternion.identity, _audioListener.transform);
+                    _playsBySource[audioSource] = _playsBySource.GetValueOrDefault(audioSource) + 1;
                     audioSource.clip = currentClip;
                     audioSource.volume = GetMusicVolume();
                     audioSource.loop = false;
@@ -220,6 +234,8 @@ namespace GameCore.Services
                 // Wraps to the start, e.g. with 3 tracks the order is 0, 1, 2, 0.
                 _currentTrackIndex = (_currentTrackIndex + 1) % _playlist.Length; // Циклическое воспроизведение плейлиста
             }
+
+            _isPlaylistRunning = false;
         }
 
         /// <summary>
@@ -251,10 +267,12 @@ namespace GameCore.Services
 
         private async UniTaskVoid ReturnToPoolAsync(AudioSource audioSource, float delay)
         {
+            var play = _playsBySource[audioSource];
             await UniTask.Delay((int)(delay * 1000));
 
-            // Skips sources already destroyed or despawned early, so they are not despawned twice.
-            if (audioSource != null && audioSource.gameObject.activeInHierarchy)
+            // Skips sources already destroyed or despawned early, so they are not despawned twice,
+            // and sources spawned again since for another sound.
+            if (audioSource != null && audioSource.gameObject.activeInHierarchy && _playsBySource[audioSource] == play)
             {
                 LeanPool.Despawn(audioSource);
                 _currentlyPlayingSounds.RemoveAll(sound => sound.Source == audioSource);

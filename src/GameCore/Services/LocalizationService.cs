@@ -113,12 +113,18 @@ namespace GameCore.Services
             
             // Only the first call for a given GameObject subscribes. Later calls update the text
             // once with their own key, but language changes re-run the first call's key and args.
-            // The subscription ends when the GameObject is destroyed.
+            // The subscription ends when the GameObject is destroyed, and destroyed objects are
+            // dropped from the set here.
+            _subscribedObjects.RemoveWhere(subscribed => subscribed == null);
             if (!_subscribedObjects.Contains(textMeshProUGUI.gameObject))
             {
                 CurrentLanguage.Subscribe(_ =>
                 {
                     textMeshProUGUI.text = GetTranslation(key, localizationTable, args);
+
+                    // A language given by its code alone has no font, so the current one stays.
+                    if (isChangedFont && _currentLanguage.Value.FontAsset != null)
+                        textMeshProUGUI.font = _currentLanguage.Value.FontAsset;
                 }).AddTo(textMeshProUGUI.gameObject);
                 
                 _subscribedObjects.Add(textMeshProUGUI.gameObject);
@@ -191,8 +197,8 @@ namespace GameCore.Services
             var defaultCoutryCode = _localizationConfig.DefaultLanguage.ToString();
 
             // Fallback order: current language, then the default language, then "[key]". For
-            // example, a missing key "play" gives "[play]".
-            if (!_dictionaryLocalization[localizationTable].ParsedData.ContainsKey(key))
+            // example, a missing key "play", or a table whose sheet is missing, gives "[play]".
+            if (!_dictionaryLocalization.ContainsKey(localizationTable) || !_dictionaryLocalization[localizationTable].ParsedData.ContainsKey(key))
             {
                 CustomDebug.Warning($"Translate (in code country: '{currentCoutryCode}') not found, text replaced to [{key}] ");
                 return $"[{key}]";
@@ -225,7 +231,7 @@ namespace GameCore.Services
         
         private bool HasThereTranslation(string id)
         {
-            if (!_dictionaryAvailableLanguage.ParsedData.ContainsKey(id))
+            if (_dictionaryAvailableLanguage == null || !_dictionaryAvailableLanguage.ParsedData.ContainsKey(id))
             {
                 CustomDebug.Error($"Language not found: value");
                 return false;

@@ -121,14 +121,19 @@ namespace GameCore.Services
 
 			_deleteInProcess = true;
 
-			// Both storage keys are removed: game data at the slot and details at 1024 + slot.
-			_saveSlots[slot].Clear();
-			await _saveDataStorage.DeleteData(slot);
+			try
+			{
+				// Both storage keys are removed: game data at the slot and details at 1024 + slot.
+				_saveSlots[slot].Clear();
+				await _saveDataStorage.DeleteData(slot);
 
-			int saveSlotIndexForLoad = GetDataIndexForSlotSave(_saveSlots[slot].SlotIndex);
-			await _saveDataStorage.DeleteData(saveSlotIndexForLoad);
-
-			_deleteInProcess = false;
+				int saveSlotIndexForLoad = GetDataIndexForSlotSave(_saveSlots[slot].SlotIndex);
+				await _saveDataStorage.DeleteData(saveSlotIndexForLoad);
+			}
+			finally
+			{
+				_deleteInProcess = false;
+			}
 
 			OnDeletedSave?.Invoke();
 
@@ -150,8 +155,14 @@ namespace GameCore.Services
 			}
 
 			_savingInProcess = true;
-			await SaveCurrentCacheSlot();
-			_savingInProcess = false;
+			try
+			{
+				await SaveCurrentCacheSlot();
+			}
+			finally
+			{
+				_savingInProcess = false;
+			}
 		}
 
 		/// <summary>
@@ -168,9 +179,14 @@ namespace GameCore.Services
 
 			_loadingInProcess = true;
 
-			await LoadSaveSlot(saveSlotIndex);
-
-			_loadingInProcess = false;
+			try
+			{
+				await LoadSaveSlot(saveSlotIndex);
+			}
+			finally
+			{
+				_loadingInProcess = false;
+			}
 		}
 
 		public UniTask LoadGame()
