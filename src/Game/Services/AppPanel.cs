@@ -82,13 +82,16 @@ namespace Game.Services
         }
 
         /// <summary>
-        /// Listeners added with AddOnUpClickListener are not removed here; subscriptions tied to
+        /// Listeners added with AddOnUpClickListener are not removed here (the next activation
+        /// replaces them), the sliders' listeners are; subscriptions tied to
         /// CompositeDisposableDeactivate are disposed by the base class.
         /// </summary>
         protected override void OnDeactivate()
         {
             _min.onValidateInput -= ValidateInput;
             _sec.onValidateInput -= ValidateInput;
+            _speedSlider.onValueChanged.RemoveAllListeners();
+            _volumeSlider.onValueChanged.RemoveAllListeners();
             
             base.OnDeactivate();
         }

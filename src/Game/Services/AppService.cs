@@ -204,7 +204,7 @@ namespace Game.Services
             var result = await _signalR.ExitRoom(roomId);
             if (result)
             {
-                RoomId = roomId;
+                RoomId = 0;
             }
             return result;
         }

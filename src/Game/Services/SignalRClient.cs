@@ -42,6 +42,7 @@ namespace Game.Services
             if (_connection != null)
             {
                 await _connection.StopAsync();
+                await _connection.DisposeAsync();
             }
 
             _connection = new HubConnectionBuilder()
