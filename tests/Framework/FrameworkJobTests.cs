@@ -189,7 +189,6 @@ namespace Tests.Framework
             {
                 Time.timeScale = 0f;
                 Assert.True(Frames.Run(internet.CheckInternetSpeed) > 0);
-                Time.timeScale = 1f;
                 config.MinSpeedThreshold = -1;
                 Assert.True(Frames.Run(internet.IsInternetFastEnough));
                 config.TestUrl = url + "missing";
@@ -198,7 +197,7 @@ namespace Tests.Framework
             }
             finally
             {
-                (config.TestUrl, config.MinSpeedThreshold) = (url, threshold);
+                (config.TestUrl, config.MinSpeedThreshold, Time.timeScale) = (url, threshold, 1f);
                 Frames.Run(internet.IsInternetAvailable);
             }
         }

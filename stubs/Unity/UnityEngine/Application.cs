@@ -58,9 +58,9 @@ namespace UnityEngine
             {
                 var words = Languages.Split(' ');
                 var code = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-                // Chinese is reported by its script, as the players on phones do.
-                if (code == "zh" && CultureInfo.CurrentUICulture.Name is var name
-                    && (name.Contains("Hant") || name.EndsWith("TW") || name.EndsWith("HK") || name.EndsWith("MO")))
+                // Chinese is reported by its script (simplified unless the culture is a traditional one).
+                var name = CultureInfo.CurrentUICulture.Name;
+                if (code == "zh" && (name.Contains("Hant") || name.EndsWith("TW") || name.EndsWith("HK") || name.EndsWith("MO")))
                 {
                     return SystemLanguage.ChineseTraditional;
                 }

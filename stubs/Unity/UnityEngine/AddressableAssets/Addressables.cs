@@ -34,11 +34,7 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<TObject>(default, AsyncOperationStatus.Failed);
         }
 
-        // Assets are kept by the catalogue; releasing a handle or an asset frees nothing.
-        public static void Release(object handleOrAsset)
-        {
-        }
-
+        // Assets are kept by the catalogue; releasing a handle frees nothing.
         public static void Release(AsyncOperationHandle handle)
         {
         }
