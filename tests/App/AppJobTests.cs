@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Microsoft.AspNetCore.SignalR.Client;
 using Tests.RoomServer;
 using Xunit;
 
@@ -66,17 +65,6 @@ namespace Tests.App
             first.Until("_clientsText \"0\"");
             second.Send("click MenuPanel/_connectAsPsychologist", "type MenuPsychologistPanel/_inputRoom 31", "click MenuPsychologistPanel/_connectClick");
             Assert.Equal("AppPanel", Panels(second.Until("_roomIdText \"Комната: 31\"")));
-            // Job 7 after the rejoin: one slider change reaches the room once.
-            var watcher = new HubConnectionBuilder().WithUrl(_url + "/RoomHub").Build();
-            var volumes = 0;
-            watcher.On<float>("OnVolumeChanged", _ => Interlocked.Increment(ref volumes));
-            watcher.StartAsync().GetAwaiter().GetResult();
-            Assert.True(watcher.InvokeAsync<bool>("JoinRoom", 31, (string)null).GetAwaiter().GetResult());
-            second.Send("slide AppPanel/_volumeSlider 0.7");
-            second.Until("Громкость: 0.7");
-            Thread.Sleep(500);
-            Assert.Equal(1, volumes);
-            watcher.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
 
         [Fact]

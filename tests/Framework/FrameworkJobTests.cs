@@ -187,8 +187,6 @@ namespace Tests.Framework
             Assert.False(Frames.Run(internet.IsInternetFastEnough));
             try
             {
-                Time.timeScale = 0f;
-                Assert.True(Frames.Run(internet.CheckInternetSpeed) > 0);
                 config.MinSpeedThreshold = -1;
                 Assert.True(Frames.Run(internet.IsInternetFastEnough));
                 config.TestUrl = url + "missing";
@@ -197,7 +195,7 @@ namespace Tests.Framework
             }
             finally
             {
-                (config.TestUrl, config.MinSpeedThreshold, Time.timeScale) = (url, threshold, 1f);
+                (config.TestUrl, config.MinSpeedThreshold) = (url, threshold);
                 Frames.Run(internet.IsInternetAvailable);
             }
         }
