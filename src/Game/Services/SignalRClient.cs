@@ -42,7 +42,6 @@ namespace Game.Services
             if (_connection != null)
             {
                 await _connection.StopAsync();
-                await _connection.DisposeAsync();
             }
 
             _connection = new HubConnectionBuilder()
