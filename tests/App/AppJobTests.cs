@@ -22,11 +22,11 @@ namespace Tests.App
         public void StartShowsTheMainMenuWhichLeadsToBothMenusAndQuits()
         {
             using var host = new HostProcess(_url);
-            // Job 1: the labels are translated from the sheets the remote config loaded from the server.
+            // The labels are translated from the sheets the remote config loaded from the server.
             var screen = At(host, "MenuPanel");
             Assert.Contains("Title \"Главное меню\"", screen);
             Assert.Contains("Text \"Я психолог\"", screen);
-            // Job 2.
+            // Both menus, back from each, and quit.
             host.Send("click MenuPanel/_connectAsPsychologist");
             At(host, "MenuPsychologistPanel");
             host.Send("click MenuPsychologistPanel/_backButton");
@@ -44,13 +44,13 @@ namespace Tests.App
         {
             using var first = new HostProcess(_url);
             using var second = new HostProcess(_url);
-            // Job 3: the room number must be a number.
+            // The room number must be a number.
             At(first, "MenuPanel");
             first.Send("click MenuPanel/_connectAsPsychologist", "type MenuPsychologistPanel/_inputRoom 3a", "click MenuPsychologistPanel/_createClick");
             first.Until("_log \"Введите корректный номер комнаты\"");
             first.Send("type MenuPsychologistPanel/_inputRoom 31", "click MenuPsychologistPanel/_createClick");
             Assert.Equal("AppPanel", Panels(first.Until("_roomIdText \"Комната: 31\"")));
-            // Job 4: nothing chosen; a taken number gives the server's error; then a room picked from the list, then a typed one.
+            // Joining with nothing chosen; a taken number gives the server's error; then a room picked from the list, then a typed one.
             At(second, "MenuPanel");
             second.Send("click MenuPanel/_connectAsPsychologist", "click MenuPsychologistPanel/_connectClick");
             second.Until("_log \"Выберите или введите номер комнаты\"");
@@ -76,7 +76,7 @@ namespace Tests.App
             therapist.Send("click MenuPanel/_connectAsPsychologist", "type MenuPsychologistPanel/_inputRoom 51",
                 "type MenuPsychologistPanel/_inputPassword pw", "click MenuPsychologistPanel/_createClick");
             therapist.Until("Комната: 51");
-            // Job 5: nothing picked; the room with a password shows its field; an empty, a wrong, then the right password.
+            // Nothing picked; the room with a password shows its field; an empty, a wrong, then the right password.
             At(client, "MenuPanel");
             client.Send("click MenuPanel/_connectAsClient", "click MenuClientPanel/_connectClick");
             var screen = client.Until(s => s.Contains("Выберите комнату из списка") && Options(s).Contains("51"), "room 51 listed");
@@ -89,7 +89,7 @@ namespace Tests.App
             client.Until("_log \"Неверный пароль\"");
             client.Send("type MenuClientPanel/_downPanel/_inputPassword pw", "click MenuClientPanel/_connectClick");
             Assert.Equal("AppClientPanel", Panels(client.Until("_roomIdText \"Комната: 51\"")));
-            // Job 8, with job 6's count of other users and connection dot.
+            // The client follows the session; the therapist sees the count of other users and the connection dot.
             therapist.Until("_clientsText \"1\"", "_connectAlertCircle #00FF00FF");
             therapist.Send("click AppPanel/_dynamicButtonsContainer/SoundButtonView[2]", "slide AppPanel/_volumeSlider 0.4", "click AppPanel/_colorsClick",
                 "click AppPanel/_dynamicButtonsContainer/ColorButtonView[2]", "click AppPanel/_startStopButton", "click AppPanel/_timerPopup/_confirmTimerClick");
@@ -116,7 +116,7 @@ namespace Tests.App
             At(host, "MenuPanel");
             host.Send("click MenuPanel/_connectAsPsychologist", "type MenuPsychologistPanel/_inputRoom 61", "click MenuPsychologistPanel/_createClick");
             host.Until("Комната: 61");
-            // Job 6: the timer fields take digits only, 0 to 59; both empty mean 1:30.
+            // The timer fields take digits only, 0 to 59; both empty mean 1:30.
             host.Send("click AppPanel/_startStopButton", "type AppPanel/_timerPopup/_min 5x9", "type AppPanel/_timerPopup/_sec 6x0");
             host.Until("_min input \"59\"", "_sec input \"6\"");
             host.Send("type AppPanel/_timerPopup/_min", "type AppPanel/_timerPopup/_sec", "click AppPanel/_timerPopup/_confirmTimerClick");
@@ -128,7 +128,7 @@ namespace Tests.App
                 "click AppPanel/_timerPopup/_confirmTimerClick");
             var screen = host.Until("Text \"Начать\"", "_timerText \"00:03\"", "Скорость: 2.0");
             Assert.InRange(int.Parse(Regex.Match(screen, "Пасы: (\\d+)").Groups[1].Value), 5, 6);
-            // Job 7: volume, the sound and colour pickers, local mute, exit.
+            // Volume, the sound and colour pickers, local mute, exit.
             host.Send("slide AppPanel/_volumeSlider 0.5");
             screen = host.Until("Громкость: 0.5", "[listener] volume 0.5");
             Assert.Contains("_selected", Block(screen, "SoundButtonView[0]"));

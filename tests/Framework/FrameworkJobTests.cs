@@ -36,7 +36,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job09_RemoteConfigAnswersFromTheSheetsLoadedAtStart()
+        public void RemoteConfigAnswersFromTheSheetsLoadedAtStart()
         {
             var remote = CoreServiceContainer.RemoteConfigurationService;
 
@@ -56,7 +56,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job10_LocalizationPicksTheDeviceLanguageAndRetranslatesOnChange()
+        public void LocalizationPicksTheDeviceLanguageAndRetranslatesOnChange()
         {
             var localization = GameCoreServiceContainer.LocalizationService;
             var local = ScriptableObject.CreateInstance<LocalizationConfig>();
@@ -85,7 +85,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job11_SavesGoToFilesNamedWithTheSheetPrefix()
+        public void SavesGoToFilesNamedWithTheSheetPrefix()
         {
             var saves = GameCoreServiceContainer.SaveService;
             var folder = Path.Combine(_program.DataPath, "Saves");
@@ -119,7 +119,7 @@ namespace Tests.Framework
             .GetComponentsInChildren<AudioSource>(false).Where(s => s.isPlaying && s.clip.name == clip).ToList();
 
         [Fact]
-        public void Job12_AudioPlaysPooledSourcesAtTheMixerVolume()
+        public void AudioPlaysPooledSourcesAtTheMixerVolume()
         {
             var audio = GameCoreServiceContainer.AudioService;
             var mixer = ServiceContext.ServiceInjector.Get<AudioMixer>();
@@ -151,7 +151,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job13_EscapeTogglesPauseAndTrackersSeeThePress()
+        public void EscapeTogglesPauseAndTrackersSeeThePress()
         {
             var pause = GameCoreServiceContainer.PauseService;
             var pauseAction = ServiceContext.ServiceInjector.Get<InputActionAsset>().FindAction(InputActionType.Pause.GetInputActionName());
@@ -174,7 +174,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job14_InternetCheckReachesTheServerAndJudgesItsSpeed()
+        public void InternetCheckReachesTheServerAndJudgesItsSpeed()
         {
             var internet = CoreServiceContainer.InternetCheckService;
             var config = CoreConfigUtil.CoreConfiguration.InternetCheckConfig;
@@ -217,7 +217,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job15_NodeGraphWalksFromBeginToEnd()
+        public void NodeGraphWalksFromBeginToEnd()
         {
             CoreConfigUtil.CoreConfiguration.NodeConfig.TryGetNodeGraph(FrameworkAssets.GraphId, out var graph);
             var end = graph.nodes.OfType<EndNode>().Single();
@@ -231,7 +231,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job16_StatsFollowTheirDependencies()
+        public void StatsFollowTheirDependencies()
         {
             var level = new Stat<int>("level", 1, 10, 1);
             var damage = new Stat<int>("damage", 0, _ => level.CurrentValue * 5, new IStatDependency[] { new Dependency<int>(level, v => v) });
@@ -248,7 +248,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job17_ViewsAreShownHiddenAndAddedThroughTheUIService()
+        public void ViewsAreShownHiddenAndAddedThroughTheUIService()
         {
             var ui = CoreServiceContainer.UIService;
             var menu = ui.GetView<MenuPanel>();
@@ -281,7 +281,7 @@ namespace Tests.Framework
         }
 
         [Fact]
-        public void Job18_AssetsCameraCursorLogStatesAndSerializer()
+        public void AssetsCameraCursorLogStatesAndSerializer()
         {
             var texture = Frames.Run(CoreServiceContainer.ResourceService.LoadResourceByTypeAsync<Texture2D>);
             Assert.Equal("addressable", texture.name);
