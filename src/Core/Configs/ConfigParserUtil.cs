@@ -85,7 +85,7 @@ namespace Core.Configs
 
             if (parts.Length != 2)
             {
-                CustomDebug.Error($"Invalid Vector2 format. Expected format: '(x;y)'");
+                CustomDebug.Error("Invalid Vector2 format. Expected format: '(x;y)'");
             }
 
             float x = float.Parse(parts[0].Replace(',', '.'), CultureInfo.InvariantCulture);

@@ -1,4 +1,3 @@
-using Core.Configs;
 using UnityEngine;
 
 namespace Core.Configs
@@ -6,7 +5,7 @@ namespace Core.Configs
     /// <summary>
     /// Single asset grouping the core configs. CoreContext registers it as a dependency.
     /// </summary>
-    [CreateAssetMenu(menuName = "MainGameConfiguration/CoreConfiguration", fileName = "CoreConfiguration")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurationsMain + nameof(CoreConfiguration), fileName = nameof(CoreConfiguration))]
     public class CoreConfiguration : Config
     {
         public InternetCheckConfig InternetCheckConfig;

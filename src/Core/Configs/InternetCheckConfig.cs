@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Core.Configs
 {
-    [CreateAssetMenu(menuName = "GameConfigurations/InternetCheckConfig", fileName = "InternetCheckConfig")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurations + nameof(InternetCheckConfig), fileName = nameof(InternetCheckConfig))]
     public class InternetCheckConfig : Config
     {
         public string TestUrl = "https://www.google.com";

@@ -57,11 +57,11 @@ namespace Core.LoopSystem
         /// are registered. With several contexts loaded, only the injector's owner forwards, so
         /// each updatable is called once a frame.
         /// </summary>
-        private void Update() => UpdatedInjector?.OnUpdate();
-        private void LateUpdate() => UpdatedInjector?.OnLateUpdate();
-        private void FixedUpdate() => UpdatedInjector?.OnFixedUpdate();
+        private void Update() => OwnedInjector?.OnUpdate();
+        private void LateUpdate() => OwnedInjector?.OnLateUpdate();
+        private void FixedUpdate() => OwnedInjector?.OnFixedUpdate();
 
-        private ServiceInjector UpdatedInjector => _injectorOwner == this ? ServiceInjector : null;
+        private ServiceInjector OwnedInjector => _injectorOwner == this ? ServiceInjector : null;
 
         private async UniTask RegisterContext()
         {

@@ -7,7 +7,7 @@ namespace Game.Configs
     /// <summary>
     /// Holds the colour palette; list indexes are the colour ids used across the panel.
     /// </summary>
-    [CreateAssetMenu(menuName = "MainGameConfiguration/GameConfiguration", fileName = nameof(GameConfiguration))]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurationsMain + nameof(GameConfiguration), fileName = nameof(GameConfiguration))]
     public class GameConfiguration : Config
     {
         public List<Color> Colors = new List<Color>();

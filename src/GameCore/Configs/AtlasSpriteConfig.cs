@@ -8,7 +8,7 @@ using UnityEngine.U2D;
 
 namespace GameCore.Configs
 {
-    [CreateAssetMenu(menuName = "GameConfigurations/AtlasSpriteConfig", fileName = "AtlasSpriteConfig")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurations + nameof(AtlasSpriteConfig), fileName = nameof(AtlasSpriteConfig))]
     public class AtlasSpriteConfig : Config
     {
         [SerializeField] private List<AtlasSprite> _spriteAtlasList = new();

@@ -25,7 +25,7 @@ namespace GameCore.Configs
     }
 
 
-    [CreateAssetMenu(menuName = "GameConfigurations/AudioConfig", fileName = "AudioConfig")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurations + nameof(AudioConfig), fileName = nameof(AudioConfig))]
     public class AudioConfig : Config
     {
         [SerializeField] private List<SoundPrefabBinding> _soundPrefabBindings = new();

@@ -8,7 +8,7 @@ namespace GameCore.Configs
     /// <summary>
     /// Root config asset; GameCoreContext publishes it through GameCoreConfigUtil at startup.
     /// </summary>
-    [CreateAssetMenu(menuName = "MainGameConfiguration/GameCoreConfiguration", fileName = "GameCoreConfiguration")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurationsMain + nameof(GameCoreConfiguration), fileName = nameof(GameCoreConfiguration))]
     public class GameCoreConfiguration : Config
     {
         public LocalizationConfig LocalizationConfig;

@@ -42,7 +42,7 @@ namespace GameCore.Configs
         public string ListName = string.Empty;
     }
 
-    [CreateAssetMenu(menuName = "GameConfigurations/LocalizationConfig", fileName = "LocalizationConfig")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurations + nameof(LocalizationConfig), fileName = nameof(LocalizationConfig))]
     public class LocalizationConfig : Config
     {
         public Language DefaultLanguage;

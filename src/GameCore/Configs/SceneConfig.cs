@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace GameCore.Configs
 {
-    [CreateAssetMenu(menuName = "GameConfigurations/SceneConfig", fileName = "SceneConfig")]
+    [CreateAssetMenu(menuName = AssetMenuPaths.GameConfigurations + nameof(SceneConfig), fileName = nameof(SceneConfig))]
     public class SceneConfig : Config
     {
         /// <summary>
