@@ -1,4 +1,3 @@
-using LanguageCode = Core.Services.LanguageCode;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ namespace Core.Services
     {
         private const string kDefaultSaveDirectory = "/Saves/";
         private const string kSaveFileExtension = ".json";
-        private const string kSaveFilNamePrefix = "save_";
+        private const string kSaveFileNamePrefix = "save_";
         
         private string _prefix = string.Empty;
         
@@ -117,7 +117,7 @@ namespace Core.Services
             Application.persistentDataPath + kDefaultSaveDirectory;
 
         private string GetDefaultFileName(int dataIndex) =>
-            _prefix + kSaveFilNamePrefix + dataIndex + kSaveFileExtension;
+            _prefix + kSaveFileNamePrefix + dataIndex + kSaveFileExtension;
         
         private void CreateSaveDirectory(string directoryPath)
         {

@@ -18,16 +18,14 @@ namespace Core.Services
 
         public void SwitchState<T>(bool shouldRemoveFromCache) where T : IGameState, new()
         {
-            T newState = CreateState<T>(shouldRemoveFromCache);
-            ChangeState(newState);
+            ChangeState(CreateState<T>(shouldRemoveFromCache));
         }
 
         public void SwitchState<TState, TContext>(TContext context, bool shouldRemoveFromCache) 
             where TState : IGameState<TContext>, new() 
             where TContext : IGameStateContext
         {
-            IGameState newState = CreateState<TState, TContext>(context, shouldRemoveFromCache);
-            ChangeState(newState);
+            ChangeState(CreateState<TState, TContext>(context, shouldRemoveFromCache));
         }
 
         /// <summary>
@@ -49,8 +47,8 @@ namespace Core.Services
                 var currentStateType = _currentState.GetType();
                 // Only evicts when the cached entry is this exact instance, it asked to be removed
                 // and it is not entered again; otherwise the state stays cached and is not disposed.
-                if (_stateCache.TryGetValue(currentStateType, out var currentState) && 
-                    currentState == _currentState && currentState.ShouldRemoveFromCache && currentState != gameState)
+                if (_stateCache.TryGetValue(currentStateType, out var cachedState) && 
+                    cachedState == _currentState && cachedState.ShouldRemoveFromCache && cachedState != gameState)
                 {
                     _stateCache.Remove(currentStateType);
                     _currentState.Dispose();

@@ -1,16 +1,15 @@
-using LanguageCode = Core.Services.LanguageCode;
 using Core.LoopSystem;
 using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Core.Services
 {
+    /// <summary>
+    /// Thin service wrapper that forwards every call to one machine it creates itself.
+    /// </summary>
     // ReSharper disable once ClassNeverInstantiated.Global
     public sealed class GameStateService: Service, IGameStateService
     {
-        /// <summary>
-        /// Thin service wrapper that forwards every call to one machine it creates itself.
-        /// </summary>
         private readonly GameStateMachine _gameStateMachine;
         
         public IGameState CurrentState

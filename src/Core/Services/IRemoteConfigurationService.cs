@@ -6,9 +6,6 @@ namespace Core.Services
 {
     public interface IRemoteConfigurationService
     {
-        /// <summary>
-        /// The new() constraint lets the implementation create each T itself before filling it.
-        /// </summary>
         List<T> GetFilledConfig<T>(string tableName, string sheetName) where T : RemoteConfigDto, new();
         bool TryGetSheetInTable(string tableName, string listName, out SheetData sheet);
         T GetConfigRemoteDto<T>(string idField);

@@ -22,9 +22,6 @@ namespace Core.Services
         UniTask HideView<TView>()
             where TView : View;
 
-        /// <summary>
-        /// DeleteView alone also requires IView, so every view passed here must implement it.
-        /// </summary>
         void DeleteView<TView>() 
             where TView : View, IView;
 

@@ -31,9 +31,6 @@ namespace Core.Services
 		el, // greek
 		he, // hebrew
 		hu, // hungy
-		/// <summary>
-		/// The @ prefix lets the keyword "is" be used as a name.
-		/// </summary>
 		@is, // icelend
 		lv, // latvia
 		lt, // lithuania

@@ -11,10 +11,10 @@ namespace Core.Services
         {
             await SceneManager.LoadSceneAsync(sceneName);
             var contexts = Object.FindObjectsByType<ServiceContext>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
-            var need = contexts.FirstOrDefault(x => x.SceneName == sceneName);
+            var sceneContext = contexts.FirstOrDefault(x => x.SceneName == sceneName);
             
-            if (need != null && isUntilContext)
-                await UniTask.WaitUntil(() => need.IsInitialized);
+            if (sceneContext != null && isUntilContext)
+                await UniTask.WaitUntil(() => sceneContext.IsInitialized);
         }
     }
 }

@@ -67,9 +67,9 @@ namespace Core.Services
         
         private List<SceneViewComponent> _dynamicViews = new List<SceneViewComponent>();
 
-        protected TView CreateDynamicView<TView>(SceneViewComponent view, Transform parent) where TView : SceneViewComponent
+        protected TView CreateDynamicView<TView>(SceneViewComponent prefab, Transform parent) where TView : SceneViewComponent
         {
-            var instance = LeanPool.Spawn(view, parent) as TView;
+            var instance = LeanPool.Spawn(prefab, parent) as TView;
             
             if (instance != null)
             {
@@ -79,11 +79,11 @@ namespace Core.Services
             return instance;
         }
 
-        protected TView CreateDynamicView<TView, TArgs>(TArgs args, SceneViewComponent view, Transform parent)
+        protected TView CreateDynamicView<TView, TArgs>(TArgs args, SceneViewComponent prefab, Transform parent)
             where TView : SceneViewComponent, ISceneViewComponent<TArgs>
             where TArgs : ISceneViewModel
         {
-            var instance = LeanPool.Spawn(view, parent) as TView;
+            var instance = LeanPool.Spawn(prefab, parent) as TView;
             
             if (instance != null)
             {
