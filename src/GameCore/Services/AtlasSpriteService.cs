@@ -11,9 +11,9 @@ namespace GameCore.Services
     {
         private readonly AtlasSpriteConfig _atlasSpriteConfig;
 
-        public AtlasSpriteService(GameCoreConfiguration gameConfigurationService)
+        public AtlasSpriteService(GameCoreConfiguration gameCoreConfiguration)
         {
-            _atlasSpriteConfig = gameConfigurationService.AtlasSpriteConfig;
+            _atlasSpriteConfig = gameCoreConfiguration.AtlasSpriteConfig;
         }
 
         public bool TryGetSprite(string spriteName, AtlasType atlasType, out Sprite sprite)

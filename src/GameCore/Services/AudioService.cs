@@ -35,11 +35,11 @@ namespace GameCore.Services
         /// </summary>
         private readonly Dictionary<AudioSource, int> _playsBySource = new Dictionary<AudioSource, int>();
 
-        public AudioService(AudioMixer mixer, GameObject audioListener, GameCoreConfiguration gameConfigurationService)
+        public AudioService(AudioMixer mixer, GameObject audioListener, GameCoreConfiguration gameCoreConfiguration)
         {
             _audioMixer = mixer;
             _audioListener = audioListener;
-            _audioConfig = gameConfigurationService.AudioConfig;
+            _audioConfig = gameCoreConfiguration.AudioConfig;
         }
 
         public void SetPlaylist(Clip[] playlist)
@@ -77,7 +77,7 @@ namespace GameCore.Services
             // instead of a second one starting beside it.
             if (!_isPlaylistRunning)
             {
-                PlayNextTrack().Forget();
+                RunPlaylist().Forget();
             }
         }
 
@@ -149,14 +149,12 @@ namespace GameCore.Services
         public void StopLast(Clip type)
         {
             var lastSound = _currentlyPlayingSounds.FindLast(sound => sound.Type == type);
-            var (cachedType, cachedSource) = lastSound;
+            var (foundType, source) = lastSound;
 
             // FindLast returns a default tuple when nothing matches, which is treated here as "not
             // found".
-            if (cachedType != default || cachedSource != default)
+            if (foundType != default || source != default)
             {
-                var source = lastSound.Source;
-
                 if (source.isPlaying)
                 {
                     source.Stop();
@@ -194,7 +192,7 @@ namespace GameCore.Services
             return base.OnInitializeAsync();
         }
 
-        private async UniTaskVoid PlayNextTrack()
+        private async UniTaskVoid RunPlaylist()
         {
             _isPlaylistRunning = true;
             while (_isPlaylistLooping)
@@ -267,12 +265,12 @@ namespace GameCore.Services
 
         private async UniTaskVoid ReturnToPoolAsync(AudioSource audioSource, float delay)
         {
-            var play = _playsBySource[audioSource];
+            var playCount = _playsBySource[audioSource];
             await UniTask.Delay((int)(delay * 1000));
 
             // Skips sources already destroyed or despawned early, so they are not despawned twice,
             // and sources spawned again since for another sound.
-            if (audioSource != null && audioSource.gameObject.activeInHierarchy && _playsBySource[audioSource] == play)
+            if (audioSource != null && audioSource.gameObject.activeInHierarchy && _playsBySource[audioSource] == playCount)
             {
                 LeanPool.Despawn(audioSource);
                 _currentlyPlayingSounds.RemoveAll(sound => sound.Source == audioSource);

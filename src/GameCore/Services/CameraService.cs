@@ -13,10 +13,10 @@ namespace GameCore.Services
         
         public Camera MainCamera { get; private set; }
         
-        public CameraService(Camera main, IUIService service)
+        public CameraService(Camera mainCamera, IUIService uiService)
         {
-            MainCamera = main;
-            _uiService = service;
+            MainCamera = mainCamera;
+            _uiService = uiService;
         }
         
         public void ChangeMainCamera(Camera newCamera)

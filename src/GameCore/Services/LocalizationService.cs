@@ -8,7 +8,6 @@ using GameCore.Configs;
 using TMPro;
 using UniRx;
 using UnityEngine;
-using CompositeDisposable = UniRx.CompositeDisposable;
 
 namespace GameCore.Services
 {
@@ -17,7 +16,7 @@ namespace GameCore.Services
     /// language if the sheets mark it available, and re-translates subscribed text when
     /// CurrentLanguage changes.
     /// </summary>
-    public sealed class LocalizationService : Core.LoopSystem.Service, ILocalizationService
+    public sealed class LocalizationService : Service, ILocalizationService
     {
         private const string LIST_NAME_AVAILABLE = "available_translate_language";
         
@@ -105,8 +104,7 @@ namespace GameCore.Services
         public void TranslateTextByKey(string key, TextMeshProUGUI textMeshProUGUI, 
             bool isChangedFont = true, LocalizationTable localizationTable = LocalizationTable.Main, params object[] args)
         {
-            var translation = GetTranslation(key, localizationTable, args);
-            textMeshProUGUI.text = translation;
+            textMeshProUGUI.text = GetTranslation(key, localizationTable, args);
 
             if (isChangedFont)
                 textMeshProUGUI.font = _currentLanguage.Value.FontAsset;
@@ -141,15 +139,15 @@ namespace GameCore.Services
         private void Construct()
         {
             // A missing sheet is only logged. Its table stays absent from the dictionary.
-            foreach (var localizationConfig in _localizationConfig.TableLocalizationConfigs)
+            foreach (var tableConfig in _localizationConfig.TableLocalizationConfigs)
             {
-                if (_remoteConfigurationService.TryGetSheetInTable(_localizationConfig.NameTable, localizationConfig.ListName, out var sheetData))
+                if (_remoteConfigurationService.TryGetSheetInTable(_localizationConfig.NameTable, tableConfig.ListName, out var sheetData))
                 {
-                    _dictionaryLocalization.TryAdd(localizationConfig.LocalizationTable, sheetData);
+                    _dictionaryLocalization.TryAdd(tableConfig.LocalizationTable, sheetData);
                 }
                 else
                 {
-                    CustomDebug.Error($"List {localizationConfig.ListName} is empty");
+                    CustomDebug.Error($"List {tableConfig.ListName} is empty");
                 }
             }
             
@@ -164,7 +162,7 @@ namespace GameCore.Services
             
             // The device language counts only if it is listed in LanguageGames and marked
             // available. Otherwise the language stays at the configured default.
-            var newLanguage = LanguageDeviceProvider.GetLanguage(_localizationConfig.DefaultLanguage.LanguageCode);
+            var deviceLanguageCode = LanguageDeviceProvider.GetLanguage(_localizationConfig.DefaultLanguage.LanguageCode);
 
             foreach (var language in _gameCoreConfiguration.LocalizationConfig.LanguageGames)
             {
@@ -172,7 +170,7 @@ namespace GameCore.Services
                 // availability sheet.
                 if (HasThereTranslation(language.ToString()))
                 {
-                    if (newLanguage == language.LanguageCode)
+                    if (deviceLanguageCode == language.LanguageCode)
                     {
                         // This sets the value directly instead of going through ChangeLanguage.
                         // Subscribers created later still see it because the property replays its
@@ -193,29 +191,29 @@ namespace GameCore.Services
         /// <returns>The translated string, or "[key]" if the translation is not found.</returns>
         private string GetTranslation(string key, LocalizationTable localizationTable, object[] args)
         {
-            var currentCoutryCode = CurrentLanguage.ToString();
-            var defaultCoutryCode = _localizationConfig.DefaultLanguage.ToString();
+            var currentLanguageCode = CurrentLanguage.ToString();
+            var defaultLanguageCode = _localizationConfig.DefaultLanguage.ToString();
 
             // Fallback order: current language, then the default language, then "[key]". For
             // example, a missing key "play", or a table whose sheet is missing, gives "[play]".
             if (!_dictionaryLocalization.ContainsKey(localizationTable) || !_dictionaryLocalization[localizationTable].ParsedData.ContainsKey(key))
             {
-                CustomDebug.Warning($"Translate (in code country: '{currentCoutryCode}') not found, text replaced to [{key}] ");
+                CustomDebug.Warning($"Translate (in code country: '{currentLanguageCode}') not found, text replaced to [{key}] ");
                 return $"[{key}]";
             }
             
-            var translations = _dictionaryLocalization[localizationTable].ParsedData[key].ContainsKey(currentCoutryCode) ? _dictionaryLocalization[localizationTable].ParsedData[key][currentCoutryCode] : string.Empty;
+            var translation = _dictionaryLocalization[localizationTable].ParsedData[key].ContainsKey(currentLanguageCode) ? _dictionaryLocalization[localizationTable].ParsedData[key][currentLanguageCode] : string.Empty;
 
-            if (string.IsNullOrEmpty(translations))
+            if (string.IsNullOrEmpty(translation))
             {
-                CustomDebug.Warning($"Translation not found: {key} ({currentCoutryCode}).");
-                if (_dictionaryLocalization[localizationTable].ParsedData[key].ContainsKey(defaultCoutryCode))
+                CustomDebug.Warning($"Translation not found: {key} ({currentLanguageCode}).");
+                if (_dictionaryLocalization[localizationTable].ParsedData[key].ContainsKey(defaultLanguageCode))
                 {
-                    translations = _dictionaryLocalization[localizationTable].ParsedData[key][defaultCoutryCode];
+                    translation = _dictionaryLocalization[localizationTable].ParsedData[key][defaultLanguageCode];
                 }
                 else
                 {
-                    translations = $"[{key}]";
+                    translation = $"[{key}]";
                 }
             }
 
@@ -223,10 +221,10 @@ namespace GameCore.Services
             // without args. With args, the text must hold valid placeholders or Format throws.
             if (args != null && args.Length > 0)
             {
-                return string.Format(translations, args);
+                return string.Format(translation, args);
             }
 
-            return translations;
+            return translation;
         }
         
         private bool HasThereTranslation(string id)

@@ -127,8 +127,8 @@ namespace GameCore.Services
 				_saveSlots[slot].Clear();
 				await _saveDataStorage.DeleteData(slot);
 
-				int saveSlotIndexForLoad = GetDataIndexForSlotSave(_saveSlots[slot].SlotIndex);
-				await _saveDataStorage.DeleteData(saveSlotIndexForLoad);
+				int dataSlotIndex = GetDataIndexForSlotSave(_saveSlots[slot].SlotIndex);
+				await _saveDataStorage.DeleteData(dataSlotIndex);
 			}
 			finally
 			{
@@ -301,8 +301,8 @@ namespace GameCore.Services
 
 			var saveSlotData = _serializer.Serialize(_currentCacheSlot);
 
-			int saveSlotIndexForLoad = GetDataIndexForSlotSave(CurrentCacheSlotIndex);
-			await _saveDataStorage.SaveData(saveSlotIndexForLoad, saveSlotData);
+			int dataSlotIndex = GetDataIndexForSlotSave(CurrentCacheSlotIndex);
+			await _saveDataStorage.SaveData(dataSlotIndex, saveSlotData);
 		}
 	}
 }
