@@ -10,18 +10,18 @@ public abstract class BaseNode : Node
     [HideInInspector, SerializeField] 
     private string _id;
 
-    public abstract BaseNode GetNext(int number);
+    public abstract BaseNode GetNext(int portNumber);
 
     /// <summary>
     /// A missing or malformed stored id yields Guid.Empty instead of throwing.
     /// </summary>
-    public Guid Id => Guid.TryParse(_id, out var returnId) ? returnId : Guid.Empty;
+    public Guid Id => Guid.TryParse(_id, out var parsedId) ? parsedId : Guid.Empty;
     
     [ContextMenu("Validate")]
     public bool IsValid()
     {
-        var isMessageValid = IsValidImplementation(out var messageInfo);
-        if (isMessageValid)
+        var isValid = IsValidImplementation(out var messageInfo);
+        if (isValid)
         {
             CustomDebug.Log("The node is configured correctly. Additional information:" + messageInfo);
         }
@@ -29,10 +29,10 @@ public abstract class BaseNode : Node
         {
             CustomDebug.Error("The node is configured not correctly. Additional information:" + messageInfo);
         }
-        return isMessageValid;
+        return isValid;
     }
     
-    protected abstract bool IsValidImplementation(out string messagePrefixInfo);
+    protected abstract bool IsValidImplementation(out string message);
 
     protected BaseNodeGraph Graph => (BaseNodeGraph)graph;
     

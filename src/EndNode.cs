@@ -20,7 +20,7 @@ public class EndNode : BaseNode
     /// <summary>
     /// Follows the entry port, so this returns the node that led here, not a following node.
     /// </summary>
-    public override BaseNode GetNext(int numberPort)
+    public override BaseNode GetNext(int portNumber)
     {
         return GetNextByName(nameof(_entry));
     }

@@ -73,7 +73,7 @@ public class MenuClientPanel : View, IPanel
         _log.text = "";
 
         _inputPassword.gameObject.SetActive(hasPassword);
-        _downPanel.gameObject.SetActive(hasPassword);
+        _downPanel.SetActive(hasPassword);
     }
 
     private async UniTaskVoid LoadAvailableRooms()

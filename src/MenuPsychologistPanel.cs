@@ -62,11 +62,11 @@ public class MenuPsychologistPanel : View, IPanel
         // Only the room list is hidden when there are no rooms, so creating a room still works.
         if (rooms.Count > 0)
         {
-            _upPanel.gameObject.SetActive(true);
+            _upPanel.SetActive(true);
         }
         else
         {
-            _upPanel.gameObject.SetActive(false);
+            _upPanel.SetActive(false);
         }
     }
 

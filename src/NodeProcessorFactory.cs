@@ -47,8 +47,8 @@ public class NodeProcessorFactory
             var attribute = processorType.GetCustomAttribute<NodeProcessorAttribute>();
             if (attribute != null && typeof(INodeProcessor).IsAssignableFrom(processorType))
             {
-                // The constructor's first parameter must be exactly the attribute's node type, not
-                // BaseNode, or the processor is skipped.
+                // A processor without a constructor that takes the attribute's node type (or a base
+                // of it) and a BaseNodeGraph is skipped.
                 var constructor = processorType.GetConstructor(new[] { attribute.NodeType, typeof(BaseNodeGraph) });
                 if (constructor != null)
                 {

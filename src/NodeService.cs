@@ -12,9 +12,9 @@ public class NodeService : Service, INodeService
     private readonly NodeConfig _nodeConfig;
     private readonly Dictionary<string, BaseNodeGraph> _currentNodeGraphs = new();
     
-    public NodeService(CoreConfiguration configurationService)
+    public NodeService(CoreConfiguration coreConfiguration)
     {
-        _nodeConfig = configurationService.NodeConfig;
+        _nodeConfig = coreConfiguration.NodeConfig;
     }
 
     /// <summary>

@@ -49,8 +49,7 @@ public sealed class TMPTextTranslator : MonoBehaviour
             // The config's default language code is passed along with the device language lookup.
             var currentLanguageCode = Core.Services.LanguageDeviceProvider.
                 GetLanguage(_localizationConfig.DefaultLanguage.LanguageCode);
-            var transatedText = _localizationConfig.GetLocalizedText(_localizationKey, currentLanguageCode);
-            _text.text = transatedText;
+            _text.text = _localizationConfig.GetLocalizedText(_localizationKey, currentLanguageCode);
             if (_isChangedFont == false) return;
             var language = _localizationConfig.LanguageGames
                 .Find(l => l.LanguageCode == currentLanguageCode);

@@ -309,7 +309,7 @@ namespace Game.Services
 
             }).AddTo(CompositeDisposableDeactivate);
 
-            _appService.OnEndTime.ObserveOnMainThread().Subscribe(dto =>
+            _appService.OnEndTime.ObserveOnMainThread().Subscribe(_ =>
             {
                 _isRunning = false;
                 _startStopButton.Text.text = "Начать";

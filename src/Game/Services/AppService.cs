@@ -123,11 +123,11 @@ namespace Game.Services
 
             // Create, join and exit all reuse one handler, so each server reply overwrites RoomId,
             // colour, sound and volume from the state it carries.
-            _signalR.OnRoomCreated = OnRoomJoined;
-            _signalR.OnJoinedRoom = OnRoomJoined;
-            _signalR.OnExitedRoom = OnRoomJoined;
+            _signalR.OnRoomCreated = ApplyRoomState;
+            _signalR.OnJoinedRoom = ApplyRoomState;
+            _signalR.OnExitedRoom = ApplyRoomState;
 
-            _signalR.OnSyncState = dto => OnSyncState.OnNext(dto);
+            _signalR.OnSyncState = position => OnSyncState.OnNext(position);
             _signalR.OnError = msg => Error.Value = msg;
             _signalR.OnUserCountChanged = count => UserCount.Value = count;
         }
@@ -136,7 +136,7 @@ namespace Game.Services
         /// Server-sent room state wins over local values; speed and mute are not in RoomState and
         /// stay as they are.
         /// </summary>
-        private void OnRoomJoined(RoomState state)
+        private void ApplyRoomState(RoomState state)
         {
             RoomId = state.Id;
             CurrentColor.Value = state.ColorId;

@@ -86,7 +86,7 @@ namespace Game.Services
             _connection.On<int>("OnUserCountChanged", count => OnUserCountChanged?.Invoke(count));
 
             // The sync payload is a single float, the circle position, not a structured object.
-            _connection.On<float>("OnSyncState", dto => OnSyncState?.Invoke(dto));
+            _connection.On<float>("OnSyncState", position => OnSyncState?.Invoke(position));
         }
 
         /// <summary>
@@ -96,8 +96,7 @@ namespace Game.Services
         {
             try
             {
-                var hasPassword = await _connection.InvokeAsync<bool>("HasPassword", roomId);
-                return hasPassword;
+                return await _connection.InvokeAsync<bool>("HasPassword", roomId);
             }
             catch (Exception ex)
             {
@@ -143,8 +142,7 @@ namespace Game.Services
         {
             try
             {
-                var success = await _connection.InvokeAsync<bool>("JoinRoom", roomId, password);
-                return success;
+                return await _connection.InvokeAsync<bool>("JoinRoom", roomId, password);
             }
             catch (Exception ex)
             {
@@ -258,8 +256,7 @@ namespace Game.Services
         {
             try
             {
-                var rooms = await _connection.InvokeAsync<List<int>>("GetRooms");
-                return rooms;
+                return await _connection.InvokeAsync<List<int>>("GetRooms");
             }
             catch (Exception ex)
             {

@@ -34,7 +34,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && !_destroying && !_destroyed && (_parent == null || _parent.activeInHierarchy);
 
