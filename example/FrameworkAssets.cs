@@ -1,4 +1,4 @@
-// Part of the Unity player's stand-in: the scene assets for the framework jobs (node graph, atlas sprites, addressable, animation, on-screen log).
+// Part of the Unity player's stand-in: the scene assets the framework tests use (node graph, atlas sprites, addressable, animation, on-screen log).
 using Core.Configs;
 using Core.Utils;
 using TMPro;

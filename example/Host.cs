@@ -108,7 +108,7 @@ namespace Example
                 case "show":
                     var screen = new StringBuilder();
                     Visible(Scenes.Canvas.transform).ForEach(c => Print(c.Child, c.Name, 0, screen));
-                    screen.AppendLine($"[listener] volume {F(AudioListener.volume)}").AppendLine("--");
+                    screen.AppendLine($"[listener] volume {FormatNumber(AudioListener.volume)}").AppendLine("--");
                     Console.Out.Write(screen.ToString());
                     Console.Out.Flush();
                     return;
@@ -170,7 +170,7 @@ namespace Example
                     TMP_Text text => $" \"{text.text.Replace("\n", "\\n")}\"",
                     TMP_InputField input => $" input \"{input.text}\"",
                     TMP_Dropdown list => $" dropdown [{string.Join(" | ", list.options.Select(o => o.text))}] selected {list.value}",
-                    Slider slider => $" slider {F(slider.value)} ({F(slider.minValue)}..{F(slider.maxValue)})",
+                    Slider slider => $" slider {FormatNumber(slider.value)} ({FormatNumber(slider.minValue)}..{FormatNumber(slider.maxValue)})",
                     Image image => " #" + ColorUtility.ToHtmlStringRGBA(image.color),
                     CanvasGroup group when group.alpha == 0f => " hidden",
                     _ => "",
@@ -180,6 +180,6 @@ namespace Example
             Visible(at).ForEach(c => Print(c.Child, c.Name, depth + 1, screen));
         }
 
-        private static string F(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+        private static string FormatNumber(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
     }
 }

@@ -1,4 +1,4 @@
-// The rules, branches and error paths the framework jobs rest on, grouped by part.
+// The rules, branches and error paths the framework's features rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
-using static Tests.Framework.FrameworkJobTests;
+using static Tests.Framework.FrameworkFeatureTests;
 
 namespace Tests.Framework
 {
@@ -285,9 +285,9 @@ namespace Tests.Framework
             }
 
             var missing = new AnimationShowHideAdapter(animation, "fly", "land");
-            var start2 = Time.time;
+            var missingStart = Time.time;
             Frames.Run(missing.PlayShowAnimation);
-            Assert.True(Time.time - start2 < 0.25f);
+            Assert.True(Time.time - missingStart < 0.25f);
 
             // Deactivated while playing: the awaited animation ends at once.
             foreach (var play in new Func<UniTask>[] { clips.PlayShowAnimation, states.PlayShowAnimation, scene.PlayShowAnimation })

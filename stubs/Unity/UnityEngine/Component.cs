@@ -87,8 +87,8 @@ namespace UnityEngine
 
         internal void Attached()
         {
-            var m = MessagesOf(GetType());
-            if (m[2] != null || m[3] != null || m[4] != null || m[5] != null)
+            var messages = MessagesOf(GetType());
+            if (messages[2] != null || messages[3] != null || messages[4] != null || messages[5] != null)
             {
                 Updatables.Add(this);
             }

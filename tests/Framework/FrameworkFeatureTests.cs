@@ -1,4 +1,4 @@
-// Framework jobs 9 to 18, one test each, through the services and scene components of the running boot scene.
+// The framework's features, one test each, through the services and scene components of the running boot scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,11 +24,11 @@ using Xunit;
 namespace Tests.Framework
 {
     [Collection(FrameworkCollection.Name)]
-    public class FrameworkJobTests
+    public class FrameworkFeatureTests
     {
         private readonly FrameworkFixture _program;
 
-        public FrameworkJobTests(FrameworkFixture program) => _program = program;
+        public FrameworkFeatureTests(FrameworkFixture program) => _program = program;
 
         public class WordDto : RemoteConfigDto
         {

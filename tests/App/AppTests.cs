@@ -1,4 +1,4 @@
-// The app jobs 1 to 8: the example host (a child process) on the room server stand-in, driven by typed commands.
+// The app end to end: the example host (a child process) on the room server stand-in, driven by typed commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,11 +9,11 @@ using Xunit;
 
 namespace Tests.App
 {
-    public class AppJobTests : IClassFixture<RoomServerFixture>
+    public class AppTests : IClassFixture<RoomServerFixture>
     {
         private readonly string _url;
 
-        public AppJobTests(RoomServerFixture server)
+        public AppTests(RoomServerFixture server)
         {
             _url = server.Url;
         }
